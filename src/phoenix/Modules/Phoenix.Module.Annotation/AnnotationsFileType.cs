@@ -1,0 +1,9 @@
+namespace CYVIVEX.Module.Annotation
+{
+    public enum AnnotationFileTypes
+    {
+        NotSupported,
+        PdfDocument,
+        Image,
+    }
+}
