@@ -33,7 +33,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
 
             var type = AnnotatedDocument.GetAnnotationFileType(sourcedoc);
 
-            if (type != AnnotationFileTypes.Unknown)
+            if (type != AnnotationFileTypes.NotSupported)
             {
                 byte[] mergedContent = null;
                 string outputPath = null;
@@ -69,7 +69,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
             }
 
             var type = AnnotatedDocument.GetAnnotationFileType(sourcedoc);
-            if (type != AnnotationFileTypes.Unknown)
+            if (type != AnnotationFileTypes.NotSupported)
             {
                 var redlineRelation = sourcedoc.MetaClass.AllRelations.FirstOrDefault(a => a.Name == redlineRelationName);
                 if (redlineRelation != null)
