@@ -35,6 +35,7 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             var document = (DocumentClass)metaClass.CreateNewInstance();
             document.FileType = fileType;
             document.Description = "Drawing";
+            document.FullPath = Path.Combine(document.Environment.Folder, document.ID + fileType.TrimStart('*'));
             File.WriteAllBytes(document.DocumentFullPath(), content);
             if (xfdf != null)
             {
