@@ -17,7 +17,7 @@ namespace CYVIVEX.Kernel
     {
         public static void LogException(int code, object sender, Exception exception)
         {
-            Log("EXCEPTION", code, sender, exception?.ToString());
+            Log("EXCEPTION", code, sender, exception?.GetType().Name + ": " + exception?.Message);
         }
 
         public static void LogDebugOutput(MethodBase method, int code, string message, object sender)

@@ -63,10 +63,10 @@ namespace Syncfusion.Pdf.Parsing
                 SetString(keys, "/Subj", Attribute(element, "subject"));
                 SetString(keys, "/Contents", Child(element, "contents"));
                 SetString(keys, "/DS", Child(element, "defaultstyle"));
-                keys["/L"] = Array(document, Numbers(Attribute(element, "start") + "," + Attribute(element, "end")));
-                keys["/QuadPoints"] = Array(document, Numbers(Attribute(element, "coords")));
+                SetArray(keys, "/L", Array(document, Numbers(Attribute(element, "start") + "," + Attribute(element, "end"))));
+                SetArray(keys, "/QuadPoints", Array(document, Numbers(Attribute(element, "coords"))));
                 var gestures = element.Descendants().Where(e => e.Name.LocalName == "gesture").Select(g => (PdfItem)Array(document, Numbers(g.Value)));
-                keys["/InkList"] = new PdfArray(document, gestures.ToArray());
+                SetArray(keys, "/InkList", new PdfArray(document, gestures.ToArray()));
                 document.Pages[page].Annotations.Add(annotation);
             }
         }
@@ -227,6 +227,14 @@ namespace Syncfusion.Pdf.Parsing
             if (value != null)
             {
                 keys.SetString(key, value);
+            }
+        }
+
+        private static void SetArray(PdfDictionary.DictionaryElements keys, string key, PdfArray value)
+        {
+            if (value.Elements.Count > 0)
+            {
+                keys[key] = value;
             }
         }
 
