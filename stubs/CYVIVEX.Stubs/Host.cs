@@ -233,17 +233,22 @@ namespace CYVIVEX.Content
         public bool TryGetValue<T>(string name, out T value)
         {
             value = m_values.TryGetValue(name, out object stored) && stored is T typed ? typed : default(T);
-            return Array.IndexOf(MetaClass.Properties, name) >= 0;
+            return Defines(name);
         }
 
         public bool TrySetValue<T>(string name, T value)
         {
-            if (Array.IndexOf(MetaClass.Properties, name) < 0)
+            if (!Defines(name))
             {
                 return false;
             }
             m_values[name] = value;
             return true;
+        }
+
+        private bool Defines(string name)
+        {
+            return Array.IndexOf(MetaClass.Properties, name) >= 0;
         }
     }
 }

@@ -162,7 +162,7 @@ namespace Syncfusion.Pdf.Parsing
 
         public IEnumerator<PdfLoadedPage> GetEnumerator()
         {
-            return m_pages.ToList().GetEnumerator();
+            return m_pages.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -174,7 +174,7 @@ namespace Syncfusion.Pdf.Parsing
 
         internal PdfPage PageOf(PdfLoadedPage page)
         {
-            return m_owner.Document.Pages[m_pages.IndexOf(page)];
+            return m_owner.Document.Pages[IndexOf(page)];
         }
 
         internal int IndexOf(PdfLoadedPage page)
@@ -271,10 +271,7 @@ namespace Syncfusion.Pdf.Graphics
         /// <summary>Draws the image at its natural size.</summary>
         public void DrawImage(PdfBitmap image, float x, float y)
         {
-            using (var graphics = XGraphics.FromPdfPage(m_page.Page, XGraphicsPdfPageOptions.Append))
-            {
-                graphics.DrawImage(image.Image, x, y);
-            }
+            DrawImage(image, x, y, (float)image.Image.PointWidth, (float)image.Image.PointHeight);
         }
 
         public void DrawImage(PdfBitmap image, float x, float y, float width, float height)
