@@ -144,10 +144,10 @@ namespace Syncfusion.Pdf.Parsing
 
         public PdfLoadedPage this[int index] => m_pages[index];
 
-        /// <summary>Inserts a blank page of that size; an index past the end appends it.</summary>
+        /// <summary>Inserts a blank page of that size at the index (0 to Count).</summary>
         public void Insert(int index, SizeF size, PdfMargins margins)
         {
-            index = Math.Min(index, Count);
+            if (index < 0 || index > Count) throw new ArgumentOutOfRangeException(nameof(index));
             PdfPage page = m_owner.Document.InsertPage(index);
             page.Width = XUnit.FromPoint(size.Width);
             page.Height = XUnit.FromPoint(size.Height);

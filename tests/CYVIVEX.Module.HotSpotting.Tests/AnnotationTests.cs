@@ -84,12 +84,13 @@ namespace CYVIVEX.Module.HotSpotting.Tests
         [Fact]
         public void ChineseSupportSetsSinoTypeAtItsSizeAndUnrotatedRectsStay()
         {
-            var root = Parse(Fixture.Xfdf);
+            var root = Parse(Fixture.Xfdf.Replace("</annots>", @"<freetext page=""0"" rect=""10,10,90,30""><contents>No style</contents></freetext></annots>"));
             var merger = new PdfAnnotationsMerger(root, true);
             merger.SetContent(Fixture.Pdf(0, "Page text"));
             Assert.NotNull(merger.Merge());
-            Assert.Equal("font:SinoTypeSongLight 12.74pt;color:#00AA00", root.Annotations.FreeTexts.Single().DefaultStyle);
-            Assert.Equal("100,650,110,700", root.Annotations.FreeTexts.Single().Rect);
+            Assert.Equal("font:SinoTypeSongLight 12.74pt;color:#00AA00", root.Annotations.FreeTexts.First().DefaultStyle);
+            Assert.Equal("100,650,110,700", root.Annotations.FreeTexts.First().Rect);
+            Assert.Null(root.Annotations.FreeTexts.Last().DefaultStyle);
         }
 
         [Fact]
@@ -113,6 +114,10 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             Assert.Null(PdfAnnotationsMerger.GetXfdfRoot(document));
             var merger = new PdfAnnotationsMerger(null);
             var content = Fixture.Pdf(0, "Page text");
+            merger.SetContent(content);
+            Assert.Same(content, merger.Merge());
+
+            merger = new PdfAnnotationsMerger(Parse(@"<xfdf xmlns=""http://ns.adobe.com/xfdf/""><annots /></xfdf>"));
             merger.SetContent(content);
             Assert.Same(content, merger.Merge());
         }

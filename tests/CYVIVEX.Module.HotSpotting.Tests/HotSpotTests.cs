@@ -127,6 +127,10 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             copy.Content = layer.Content;
             Assert.True(copy.Load());
             Assert.Equal("input", copy.HotSpots.Single().Label);
+            Assert.True(copy.Save());
+            var length = copy.Content.Length;
+            Assert.True(copy.Save());
+            Assert.Equal(length, copy.Content.Length);
         }
 
         [Fact]

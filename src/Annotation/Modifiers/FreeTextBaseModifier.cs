@@ -16,6 +16,9 @@ namespace CYVIVEX.Module.Annotation {
         public abstract bool IsResponsible(CyvivexXfdfParser.Annotation annotation);
 
         protected string ApplyFreeTextFontHotfix(string style, string font, double fontFactor) {
+            if (string.IsNullOrEmpty(style)) {
+                return style;
+            }
             string[] ss = style.Split(';');
             for (int z = 0; z < ss.Length; z++) {
                 if (ss[z].StartsWith("font:", StringComparison.OrdinalIgnoreCase)) {

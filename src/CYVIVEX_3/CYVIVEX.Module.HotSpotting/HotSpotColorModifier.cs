@@ -50,11 +50,12 @@ namespace CYVIVEX.Module.HotSpotting
             if (IsResponsible(hotspot))
             {
                 Bitmap originalImageAsBitmap = null;
+                Bitmap modifiedImageAsBitmap = null;
                 using (MemoryStream memoryStream = new MemoryStream(hotspot.Thumbnail))
                 {
                     originalImageAsBitmap = new Bitmap(memoryStream);
+                    modifiedImageAsBitmap = ApplyColorChange(originalImageAsBitmap);
                 }
-                var modifiedImageAsBitmap = ApplyColorChange(originalImageAsBitmap);
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
                     modifiedImageAsBitmap.Save(memoryStream, ImageFormat.Png);

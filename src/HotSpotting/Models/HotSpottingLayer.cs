@@ -182,10 +182,19 @@ namespace CYVIVEX.WinX.HotSpotting.Models
                 return false;
 
             DataContractSerializer serializer = new DataContractSerializer((typeof(HotSpottingLayer)));
+            byte[] content = Content;
+            Content = null;
             using (var stream = new MemoryStream())
             {
-                serializer.WriteObject(stream, this);
-                Content = stream.ToArray();
+                try
+                {
+                    serializer.WriteObject(stream, this);
+                    content = stream.ToArray();
+                }
+                finally
+                {
+                    Content = content;
+                }
             }
 
             return true;

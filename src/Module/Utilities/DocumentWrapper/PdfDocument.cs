@@ -19,7 +19,7 @@ namespace CYVIVEX.Module.HotSpotting.DocumentWrapper
            
             if (_pdfDocument != null)
             {
-                _pdfDocument.Pages.Insert(_pdfDocument.Pages.Count + 1, _pdfDocument.Pages[_pdfDocument.Pages.Count - 1].Size, new Syncfusion.Pdf.Graphics.PdfMargins() { All = 0 });                
+                _pdfDocument.Pages.Insert(_pdfDocument.Pages.Count, _pdfDocument.Pages[_pdfDocument.Pages.Count - 1].Size, new Syncfusion.Pdf.Graphics.PdfMargins() { All = 0 });                
                 return _pdfDocument.Pages.Count - 1;
             }            
             return -1;            

@@ -204,6 +204,10 @@ namespace CYVIVEX.Module.Annotation
                             result = memStream.ToArray();
                         }
                     }
+                    else
+                    {
+                        result = documentContent;
+                    }
                 }
                 catch (Exception ex)
                 {
