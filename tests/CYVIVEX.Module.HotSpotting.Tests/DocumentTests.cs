@@ -155,6 +155,7 @@ namespace CYVIVEX.Module.HotSpotting.Tests
         [Fact]
         public void PdfPagesAreFoundAddedAndRemoved()
         {
+            var document = Fixture.Document("*.pdf", new byte[0]);
             var pdf = new PdfSharp.Pdf.PdfDocument();
             foreach (var width in new[] { 595, 842 })
             {
@@ -167,7 +168,7 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             }
             var stream = new MemoryStream();
             pdf.Save(stream, false);
-            var document = Fixture.Document("*.pdf", stream.ToArray());
+            File.WriteAllBytes(document.DocumentFullPath(), stream.ToArray());
 
             var wrapper = new DocumentWrapper.PdfDocument(document);
             Assert.True(wrapper.TextExists("hello", out int pageNo));

@@ -14,6 +14,12 @@ namespace CYVIVEX.Module.HotSpotting.Tests
     /// <summary>Makes the host's part for the tests: an environment, documents and their files.</summary>
     static class Fixture
     {
+        /// <summary>Sets PDFsharp's font resolver once, before any test thread draws text or reaches the PDF replacement.</summary>
+        static Fixture()
+        {
+            GlobalFontSettings.FontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
+        }
+
         public const string Xfdf = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <xfdf xmlns=""http://ns.adobe.com/xfdf/"" xml:space=""preserve""><annots>
 <square page=""0"" color=""#FF0000"" rect=""100,500,200,600"" width=""2"" title=""Tester"" />
@@ -47,10 +53,6 @@ namespace CYVIVEX.Module.HotSpotting.Tests
         /// <summary>A PDF of A4 pages, each with its text.</summary>
         public static byte[] Pdf(int rotate, params string[] texts)
         {
-            if (GlobalFontSettings.FontResolver == null)
-            {
-                GlobalFontSettings.FontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
-            }
             var document = new PdfSharp.Pdf.PdfDocument();
             foreach (var text in texts)
             {
