@@ -144,10 +144,9 @@ namespace Syncfusion.Pdf.Parsing
 
         public PdfLoadedPage this[int index] => m_pages[index];
 
-        /// <summary>Inserts a blank page of that size at the index (0 to Count).</summary>
+        /// <summary>Inserts a blank page of that size at the index (0 to Count); PDFsharp refuses any other.</summary>
         public void Insert(int index, SizeF size, PdfMargins margins)
         {
-            if (index < 0 || index > Count) throw new ArgumentOutOfRangeException(nameof(index));
             PdfPage page = m_owner.Document.InsertPage(index);
             page.Width = XUnit.FromPoint(size.Width);
             page.Height = XUnit.FromPoint(size.Height);
