@@ -36,7 +36,7 @@ namespace CYVIVEX.Module.Annotation {
 
         public static byte[] MergeLayerToImage(InkingLayer annotation, byte[] documentContent)
         {
-            byte[] modifiedPdfContent = null;
+            byte[] modifiedImageContent = null;
             try
             {
                 Image originalImage = Image.FromStream(new MemoryStream(documentContent));
@@ -51,14 +51,14 @@ namespace CYVIVEX.Module.Annotation {
                 using (var stream = new MemoryStream())
                 {
                     originalImage.Save(stream, originalImage.RawFormat);
-                    modifiedPdfContent = stream.ToArray();
+                    modifiedImageContent = stream.ToArray();
                 }
             }
             catch (Exception e)
             {
                 CYVIVEXKernel.LogException(100005, null, e);
             }
-            return modifiedPdfContent;
+            return modifiedImageContent;
         }
 
         public static MemoryStream GetBitmap(InkingLayer annotation)

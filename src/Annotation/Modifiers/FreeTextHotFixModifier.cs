@@ -4,7 +4,7 @@ using CYVIVEX.Module.HotSpotting.Module;
 namespace CYVIVEX.Module.Annotation {
     class FreeTextHotFixModifier : FreeTextBaseModifier {
 
-        const string SINO_TYPE_SONG_LIGHT_FONT = "Calibri";
+        const string CALIBRI_FONT = "Calibri";
         const double FONT_FACTOR = 1.0;      
 
         public override bool IsResponsible(CyvivexXfdfParser.Annotation annotation) {
@@ -16,7 +16,7 @@ namespace CYVIVEX.Module.Annotation {
             if (annotation != null) {
                 CyvivexXfdfParser.FreeText freeText = annotation as CyvivexXfdfParser.FreeText;
                 if (freeText != null) {
-                    freeText.DefaultStyle = ApplyFreeTextFontHotfix(freeText.DefaultStyle, SINO_TYPE_SONG_LIGHT_FONT, FONT_FACTOR);
+                    freeText.DefaultStyle = ApplyFreeTextFontHotfix(freeText.DefaultStyle, CALIBRI_FONT, FONT_FACTOR);
                 }
             }
         }

@@ -76,8 +76,8 @@ namespace CYVIVEX.Module.HotSpotting.Module
                 {
 
                     var docToCreate = redlineRelation.TargetTypeRight.CreateNewInstance(null, true) as DocumentClass;
-                    var di = sourcedoc.Documents.Count;
-                    docToCreate.Description = string.Format("{0} Rev. #{1}", sourcedoc.Description, (di));
+                    var revisionNumber = sourcedoc.Documents.Count;
+                    docToCreate.Description = string.Format("{0} Rev. #{1}", sourcedoc.Description, (revisionNumber));
                     docToCreate.FileType = sourcedoc.FileType;
 
                     byte[] mergedContent = null;
@@ -87,7 +87,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
 
                     if (numLayers > 0 && mergedContent != null)
                     {
-                        string fullPath = string.Format("{0}{1}.{2}{3}", sourcedoc.Environment.FileSystem.TempFilePath, docToCreate.ID, di, Path.GetExtension(path));
+                        string fullPath = string.Format("{0}{1}.{2}{3}", sourcedoc.Environment.FileSystem.TempFilePath, docToCreate.ID, revisionNumber, Path.GetExtension(path));
 
                         using (var mem = new MemoryStream(mergedContent))
                         {

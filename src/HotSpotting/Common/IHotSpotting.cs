@@ -63,7 +63,7 @@ namespace CYVIVEX.WinX.HotSpotting.Common
 
     #endregion
 
-    #region IEditabel
+    #region IEditable
 
     public interface IEditable: IRefreshable
     {

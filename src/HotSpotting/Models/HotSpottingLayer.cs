@@ -237,9 +237,9 @@ namespace CYVIVEX.WinX.HotSpotting.Models
             {
                 hotSpot.Unload();
             }
-            foreach (var thotSpot in PlaceableHotSpots.ToList())
+            foreach (var placeableHotSpot in PlaceableHotSpots.ToList())
             {
-                thotSpot.Unload();
+                placeableHotSpot.Unload();
             }
         }
 
