@@ -26,7 +26,6 @@ namespace CYVIVEX.Module.Annotation {
         }
 
         private bool WriteAnnotationToDestination(bool clearAnnotationProperty, string destinationFile) {
-            bool hasError = false;
             if (!string.IsNullOrEmpty(destinationFile)) {
                 try {
                     IAnnotationsMerger merger = CreateAnnotationsMergerInstance(CyvivexDocument);
@@ -47,7 +46,7 @@ namespace CYVIVEX.Module.Annotation {
                     CYVIVEXKernel.LogException(100004, this, e);
                 }
             }
-            return hasError;
+            return false;
         }
 
         private bool UsesInkingLayerAnnotationFormat(DocumentClass document, out InkingLayer[] annotations) {
@@ -139,10 +138,10 @@ namespace CYVIVEX.Module.Annotation {
                     CyvivexDocument.UpdateThumbnailImage();
                     if (!hasError) {
                         if (clearAnnotationProperty) {
-                            hasError = !CyvivexDocument.TrySetValue<string>("ANNOTATIONS", null);
+                            hasError = !CyvivexDocument.TrySetValue<string>(Annotating.DATA_PROPERTY, null);
                         }
                         if (clearHotSpotProperty) {
-                            hasError |= !CyvivexDocument.TrySetValue<string>("HOTSPOTS", null);
+                            hasError |= !CyvivexDocument.TrySetValue<string>(HotSpotting.DATA_PROPERTY, null);
                         }
                     }
                     return !hasError;
@@ -157,7 +156,7 @@ namespace CYVIVEX.Module.Annotation {
         protected virtual bool WriteToFile(byte[] content, string destination) {
             if (content != null && !string.IsNullOrEmpty(destination)) {
                 try {
-                    using (var ms = new System.IO.MemoryStream(content)) {
+                    using (var ms = new MemoryStream(content)) {
                         return CyvivexDocument.Environment.FileSystem.UploadFromStream(destination, ms);
                     }
                 }
@@ -172,7 +171,7 @@ namespace CYVIVEX.Module.Annotation {
             if (!string.IsNullOrEmpty(m_redlineRelationName)) {
                 return m_redlineRelationName;
             }
-            return "REL_REDLINE";
+            return Annotating.DEFAULT_REDLINE_RELATION;
         }
 
         public virtual void SetRedlineRelationName(string name) {

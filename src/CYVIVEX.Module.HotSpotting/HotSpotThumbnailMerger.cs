@@ -96,7 +96,7 @@ namespace CYVIVEX.Module.HotSpotting
                                     b = new PdfBitmap(ms);
                                 }
 
-                                var bounds = ConvertUnits(hs, DPI, Syncfusion.Pdf.Graphics.PdfGraphicsUnit.Pixel, PdfGraphicsUnit.Point);
+                                var bounds = ConvertUnits(hs, DPI, PdfGraphicsUnit.Pixel, PdfGraphicsUnit.Point);
 
                                 gs.DrawImage(b, (float)bounds.X, (float)bounds.Y);
                             }

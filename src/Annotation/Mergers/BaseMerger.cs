@@ -8,7 +8,7 @@ namespace CYVIVEX.Module.Annotation {
     public abstract class BaseMerger {
 
         protected const float DEFAULT_DPI = 96.0f;
-        protected float DPI { get; set; } = 96.0f;
+        protected float DPI { get; set; } = DEFAULT_DPI;
 
         private byte[] m_content;
 

@@ -43,7 +43,7 @@ namespace CYVIVEX.Module.Annotation {
                 Image editedImage = Image.FromStream(GetBitmap(annotation));
                 double ratioX = annotation.TargetWidth / originalImage.Width;
                 double ratioY = annotation.TargetHeight / originalImage.Height;
-                using (Graphics g = System.Drawing.Graphics.FromImage(originalImage))
+                using (Graphics g = Graphics.FromImage(originalImage))
                 {
                     g.DrawImage(editedImage, (float)(annotation.X / ratioX), (float)(annotation.Y / ratioY), (float)(editedImage.Width / ratioX), (float)(editedImage.Height / ratioY));
                     g.Save();

@@ -46,7 +46,7 @@ namespace CYVIVEX.Module.Annotation
             if (document == null) throw new ArgumentNullException("document");
 
             string encoded;
-            if (document.TryGetValue("ANNOTATIONS", out encoded) && !string.IsNullOrEmpty(encoded))
+            if (document.TryGetValue(Annotating.DATA_PROPERTY, out encoded) && !string.IsNullOrEmpty(encoded))
             {
                 byte[] content = Convert.FromBase64String(encoded);
                 try

@@ -27,7 +27,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
 
             if (annotations == null)
             {
-                CYVIVEX.Kernel.CYVIVEXKernel.ThrowAssertion(System.Reflection.MethodBase.GetCurrentMethod(), 101001, this);
+                CYVIVEXKernel.ThrowAssertion(MethodBase.GetCurrentMethod(), 101001, this);
                 return false;
             }
 
@@ -42,14 +42,12 @@ namespace CYVIVEX.Module.HotSpotting.Module
 
                 if (numLayers > 0 && mergedContent != null)
                 {
-                    string path = outputPath;
-
                     using (var mem = new MemoryStream(mergedContent))
                     {
-                        sourcedoc.Environment.FileSystem.UploadFromStream(path, mem);
+                        sourcedoc.Environment.FileSystem.UploadFromStream(outputPath, mem);
 
                     }
-                    CYVIVEXKernel.LogDebugOutput(System.Reflection.MethodBase.GetCurrentMethod(), 30068, string.Format("Successfully merged document {0}", path), this);
+                    CYVIVEXKernel.LogDebugOutput(MethodBase.GetCurrentMethod(), 30068, string.Format("Successfully merged document {0}", outputPath), this);
                     success = true;
                 }
             }
@@ -64,7 +62,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
 
             if(annotations == null)
             {
-                CYVIVEX.Kernel.CYVIVEXKernel.ThrowAssertion(System.Reflection.MethodBase.GetCurrentMethod(), 101000, this);
+                CYVIVEXKernel.ThrowAssertion(MethodBase.GetCurrentMethod(), 101000, this);
                 return false;
             }
 
@@ -77,7 +75,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
 
                     var docToCreate = redlineRelation.TargetTypeRight.CreateNewInstance(null, true) as DocumentClass;
                     var revisionNumber = sourcedoc.Documents.Count;
-                    docToCreate.Description = string.Format("{0} Rev. #{1}", sourcedoc.Description, (revisionNumber));
+                    docToCreate.Description = string.Format("{0} Rev. #{1}", sourcedoc.Description, revisionNumber);
                     docToCreate.FileType = sourcedoc.FileType;
 
                     byte[] mergedContent = null;
@@ -99,11 +97,11 @@ namespace CYVIVEX.Module.HotSpotting.Module
                         docToCreate.IsLocalDoc = true;
                         docToCreate.Save();
 
-                        CYVIVEXKernel.LogDebugOutput(System.Reflection.MethodBase.GetCurrentMethod(), 30065, string.Format("Successfully saved new document {0}", fullPath), this);
+                        CYVIVEXKernel.LogDebugOutput(MethodBase.GetCurrentMethod(), 30065, string.Format("Successfully saved new document {0}", fullPath), this);
 
                         sourcedoc.AddRelation(redlineRelation, docToCreate);
 
-                        CYVIVEXKernel.LogDebugOutput(System.Reflection.MethodBase.GetCurrentMethod(), 30066, string.Format("Added new document to {0} of {1}", redlineRelationName, sourcedoc.Description), this);
+                        CYVIVEXKernel.LogDebugOutput(MethodBase.GetCurrentMethod(), 30066, string.Format("Added new document to {0} of {1}", redlineRelationName, sourcedoc.Description), this);
 
                         success = true;
                     }
@@ -115,7 +113,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
             }
             else
             {
-                CYVIVEX.Kernel.CYVIVEXKernel.LogWarning(System.Reflection.MethodBase.GetCurrentMethod(), 22007, this, "The file type is currently not supported by this PlugIn!");
+                CYVIVEXKernel.LogWarning(MethodBase.GetCurrentMethod(), 22007, this, "The file type is currently not supported by this PlugIn!");
             }
             return success;
         }
@@ -144,7 +142,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
                 {
                     content = modifiedContent;
                     numLayers++;
-                    CYVIVEXKernel.LogDebugOutput(System.Reflection.MethodBase.GetCurrentMethod(), 30067, "Successfully merged annotation layer", this);
+                    CYVIVEXKernel.LogDebugOutput(MethodBase.GetCurrentMethod(), 30067, "Successfully merged annotation layer", this);
                 }
             }
             mergedContent = content;

@@ -33,7 +33,7 @@ namespace CYVIVEX.Module.HotSpotting.Module
                             {
                                 var serializer = new DataContractSerializer(typeof(T[]));
 
-                                using (var memStream = new System.IO.MemoryStream(documentByte))
+                                using (var memStream = new MemoryStream(documentByte))
                                 {
                                     data = serializer.ReadObject(memStream) as T[];
                                 }

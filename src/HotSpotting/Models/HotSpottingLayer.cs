@@ -122,8 +122,7 @@ namespace CYVIVEX.WinX.HotSpotting.Models
         {
             foreach (var hs in HotSpots.Where(a => typeof(T).GetTypeInfo().IsAssignableFrom(a.GetType().GetTypeInfo())).ToList())
             {
-                var hotSpot = (T)hs;
-                HotSpots.Remove(hotSpot);
+                HotSpots.Remove(hs);
             }
         }
 
@@ -181,7 +180,7 @@ namespace CYVIVEX.WinX.HotSpotting.Models
             if (Content == null)
                 return false;
 
-            DataContractSerializer serializer = new DataContractSerializer((typeof(HotSpottingLayer)));
+            DataContractSerializer serializer = new DataContractSerializer(typeof(HotSpottingLayer));
             byte[] content = Content;
             Content = null;
             using (var stream = new MemoryStream())

@@ -41,7 +41,7 @@ namespace CYVIVEX.Module.HotSpotting.DocumentWrapper
             foreach (var page in _pdfDocument.Pages)
             {
                 pageindex += 1;
-               if( page.ExtractText().ToLower().Contains(textSearch.ToLower().ToString()))
+               if( page.ExtractText().ToLower().Contains(textSearch.ToLower()))
                {
                     found = true;
                     pageNo = pageindex;
