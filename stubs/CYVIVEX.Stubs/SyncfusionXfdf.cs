@@ -94,7 +94,7 @@ namespace Syncfusion.Pdf.Parsing
         private static void Draw(XGraphics graphics, PdfDictionary.DictionaryElements keys, double top, PdfAnnotationRotateAngle rotation)
         {
             PdfRectangle r = keys.GetRectangle("/Rect");
-            var rect = new XRect(r.X1, top - r.Y2, r.Width, r.Height);
+            var rect = new XRect(new XPoint(r.X1, top - r.Y1), new XPoint(r.X2, top - r.Y2));
             double[] c = Numbers(keys.GetArray("/C"));
             var color = c.Length == 3 ? XColor.FromArgb((int)(c[0] * 255), (int)(c[1] * 255), (int)(c[2] * 255)) : XColors.Black;
             color = XColor.FromArgb((int)(255 * (keys.ContainsKey("/CA") ? keys.GetReal("/CA") : 1)), color);

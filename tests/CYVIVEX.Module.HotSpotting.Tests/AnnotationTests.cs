@@ -79,6 +79,12 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             Assert.Equal("font:Calibri 14pt;color:#00AA00", freeText.DefaultStyle);
             Assert.Equal("0,0,0,0", freeText.Fringe);
             Assert.Equal("100,650,118,700", freeText.Rect);
+
+            var low = Parse(Fixture.Xfdf.Replace("100,650,110,700", "100,700,140,690"));
+            merger = new PdfAnnotationsMerger(low);
+            merger.SetContent(Fixture.Pdf(90, "Page text"));
+            Assert.NotNull(merger.Merge());
+            Assert.Equal("100,700,140,682", low.Annotations.FreeTexts.Single().Rect);
         }
 
         [Fact]

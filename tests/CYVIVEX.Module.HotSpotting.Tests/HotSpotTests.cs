@@ -108,6 +108,8 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             var clone = link.Clone();
             Assert.NotEqual(link.UID, clone.UID);
             Assert.Null(clone.Layer);
+            clone.EditMode = true;
+            Assert.Equal(layer.HotSpots, started.Cast<IHotSpot>());
 
             layer.RemoveAll<LinkHotSpot>();
             Assert.Equal(new IHotSpot[] { input }, layer.HotSpots);
@@ -126,7 +128,9 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             var copy = new HotSpottingPage(Guid.NewGuid(), 1, 595, 842).CreateLayer<HotSpottingLayer>();
             copy.Content = layer.Content;
             Assert.True(copy.Load());
+            Assert.True(copy.Load());
             Assert.Equal("input", copy.HotSpots.Single().Label);
+            Assert.Contains(copy.HotSpots.Single(), new HashSet<IHotSpot>(layer.HotSpots));
             Assert.True(copy.Save());
             var length = copy.Content.Length;
             Assert.True(copy.Save());

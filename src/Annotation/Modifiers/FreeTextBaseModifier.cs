@@ -66,7 +66,7 @@ namespace CYVIVEX.Module.Annotation {
                     }
                     if (Math.Abs(diffVer) < MIN_SIZE) {
                         needsChange = true;
-                        if (diffHor > 0) {
+                        if (diffVer > 0) {
                             bottomRight = new Point(bottomRight.X, topLeft.Y + MIN_SIZE);
                         }
                         else {

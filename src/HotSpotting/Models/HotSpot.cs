@@ -354,6 +354,15 @@ namespace CYVIVEX.WinX.HotSpotting.Models
         }
 
         /// <summary>
+        /// Returns a hash code for this instance, taken from the uid that <see cref="Equals(object)" /> compares.
+        /// </summary>
+        /// <returns>A hash code for this instance.</returns>
+        public override int GetHashCode()
+        {
+            return UID.GetHashCode();
+        }
+
+        /// <summary>
         /// Clones this instance.
         /// </summary>
         /// <returns>IHotSpot.</returns>
@@ -361,6 +370,8 @@ namespace CYVIVEX.WinX.HotSpotting.Models
         {
             HotSpot clone = this.MemberwiseClone() as HotSpot;
             clone.Layer = null;
+            clone.EditingStarted = null;
+            clone.EditingFinished = null;
             clone.UID = Guid.NewGuid();
             if (clone.ID == Guid.Empty)
                 clone.ID = Guid.NewGuid();

@@ -217,6 +217,7 @@ namespace CYVIVEX.WinX.HotSpotting.Models
                 if (layer != null)
                 {
                     Clean();
+                    HotSpots.Clear();
                     foreach (var hotSpot in layer.HotSpots)
                         HotSpots.Add(hotSpot);
                     return true;
