@@ -39,6 +39,8 @@ namespace CYVIVEX.Module.Annotation {
                             DocumentStream.CopyTo(ms);
                             content = ms.ToArray();
                         }
+                        DocumentStream.Dispose();
+                        DocumentStream = null;
                         return MergeToFile(new[] { merger }, content, destinationFile, clearAnnotationProperty);
                     }
                 }
@@ -106,6 +108,8 @@ namespace CYVIVEX.Module.Annotation {
             revision = CreateRevision();
             if (revision != null) {
                 CopyDocumentContentToRevision(revision);
+                DocumentStream?.Dispose();
+                DocumentStream = null;
                 return MergeToFile(mergers, BaseMerger.GetDocumentContent(revision), revision.DocumentFullPath(), clearAnnotationProperty, clearHotSpotProperty);
             }
             return false;

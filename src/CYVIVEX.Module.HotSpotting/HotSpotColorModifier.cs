@@ -56,6 +56,8 @@ namespace CYVIVEX.Module.HotSpotting
                     originalImageAsBitmap = new Bitmap(memoryStream);
                     modifiedImageAsBitmap = ApplyColorChange(originalImageAsBitmap);
                 }
+                using (originalImageAsBitmap)
+                using (modifiedImageAsBitmap)
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
                     modifiedImageAsBitmap.Save(memoryStream, ImageFormat.Png);

@@ -77,9 +77,10 @@ namespace CYVIVEX.Module.HotSpotting
 
             if (m_layers != null)
             {
+                PdfLoadedDocument pdf = null;
                 try
                 {
-                    var pdf = new PdfLoadedDocument(content);
+                    pdf = new PdfLoadedDocument(content);
 
                     foreach (var layer in m_layers)
                     {
@@ -113,6 +114,7 @@ namespace CYVIVEX.Module.HotSpotting
                 catch (Exception e)
                 {
                     CYVIVEXKernel.LogException(6130, this, e);
+                    pdf?.Close(true);
                 }
             }
             return result;

@@ -54,6 +54,8 @@ namespace CYVIVEX.Module.HotSpotting.Tests
             annotated.SetRedlineRelationName("REL_MARKUP");
             Assert.True(annotated.WriteAnnotationToRevisionDoc(false, out DocumentClass revision));
             AssertFlattened(revision.DocumentFullPath());
+            Assert.True(annotated.WriteAnnotationToSourceDoc(false));
+            AssertFlattened(document.DocumentFullPath());
         }
 
         [Fact]

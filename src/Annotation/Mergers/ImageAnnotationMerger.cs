@@ -39,19 +39,21 @@ namespace CYVIVEX.Module.Annotation {
             byte[] modifiedImageContent = null;
             try
             {
-                Image originalImage = Image.FromStream(new MemoryStream(documentContent));
-                Image editedImage = Image.FromStream(GetBitmap(annotation));
-                double ratioX = annotation.TargetWidth / originalImage.Width;
-                double ratioY = annotation.TargetHeight / originalImage.Height;
-                using (Graphics g = Graphics.FromImage(originalImage))
+                using (Image originalImage = Image.FromStream(new MemoryStream(documentContent)))
+                using (Image editedImage = Image.FromStream(GetBitmap(annotation)))
                 {
-                    g.DrawImage(editedImage, (float)(annotation.X / ratioX), (float)(annotation.Y / ratioY), (float)(editedImage.Width / ratioX), (float)(editedImage.Height / ratioY));
-                    g.Save();
-                }
-                using (var stream = new MemoryStream())
-                {
-                    originalImage.Save(stream, originalImage.RawFormat);
-                    modifiedImageContent = stream.ToArray();
+                    double ratioX = annotation.TargetWidth / originalImage.Width;
+                    double ratioY = annotation.TargetHeight / originalImage.Height;
+                    using (Graphics g = Graphics.FromImage(originalImage))
+                    {
+                        g.DrawImage(editedImage, (float)(annotation.X / ratioX), (float)(annotation.Y / ratioY), (float)(editedImage.Width / ratioX), (float)(editedImage.Height / ratioY));
+                        g.Save();
+                    }
+                    using (var stream = new MemoryStream())
+                    {
+                        originalImage.Save(stream, originalImage.RawFormat);
+                        modifiedImageContent = stream.ToArray();
+                    }
                 }
             }
             catch (Exception e)
@@ -66,10 +68,12 @@ namespace CYVIVEX.Module.Annotation {
             byte[] content = annotation.Content;
             if (content != null)
             {
-                Bitmap image = new Bitmap(new MemoryStream(content));
-                MemoryStream ms = new MemoryStream();
-                image.Save(ms, ImageFormat.Png);
-                return ms;
+                using (Bitmap image = new Bitmap(new MemoryStream(content)))
+                {
+                    MemoryStream ms = new MemoryStream();
+                    image.Save(ms, ImageFormat.Png);
+                    return ms;
+                }
             }
             return null;
         }

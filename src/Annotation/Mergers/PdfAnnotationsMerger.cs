@@ -147,6 +147,7 @@ namespace CYVIVEX.Module.Annotation
 
             if (documentContent != null)
             {
+                PdfLoadedDocument loadedDoc = null;
                 try
                 {
 
@@ -154,7 +155,7 @@ namespace CYVIVEX.Module.Annotation
                     {
                         PdfPageRotateAngle rotation = PdfPageRotateAngle.RotateAngle0;
 
-                        PdfLoadedDocument loadedDoc = new PdfLoadedDocument(documentContent);
+                        loadedDoc = new PdfLoadedDocument(documentContent);
 
                         CyvivexXfdfParser parser = new CyvivexXfdfParser();
 
@@ -212,6 +213,7 @@ namespace CYVIVEX.Module.Annotation
                 catch (Exception ex)
                 {
                     CYVIVEXKernel.LogException(6133, null, ex);
+                    loadedDoc?.Close(true);
                 }
             }
 

@@ -25,10 +25,11 @@ namespace CYVIVEX.Module.Annotation
         public static byte[] MergeLayerToPdf(InkingLayer annotation, byte[] documentContent)
         {
             byte[] result = null;
+            PdfLoadedDocument loadedDoc = null;
 
             try
             {
-                PdfLoadedDocument loadedDoc = new PdfLoadedDocument(documentContent);
+                loadedDoc = new PdfLoadedDocument(documentContent);
 
                 PdfLoadedPage page = loadedDoc.Pages[annotation.Page - 1] as PdfLoadedPage;
 
@@ -52,6 +53,7 @@ namespace CYVIVEX.Module.Annotation
             catch (Exception ex)
             {
                 CYVIVEXKernel.LogException(100007, null, ex);
+                loadedDoc?.Close(true);
             }
 
             return result;
